@@ -168,8 +168,8 @@ namespace RadialMenu_C
                         webClient.DownloadFile("http://www.google.com/s2/favicons?domain_url=" + txtURL.Text, "temp.png");
                         Bitmap bitMap = new Bitmap("temp.png");
                         IntPtr Hicon = bitMap.GetHicon();
-                        ico = Icon.FromHandle(Hicon);
-                        ico32 = Icon.FromHandle(Hicon);
+                        ico = System.Drawing.Icon.FromHandle(Hicon);
+                        ico32 = System.Drawing.Icon.FromHandle(Hicon);
                         webClient.Dispose();
                         bitMap.Dispose();
                     }

@@ -311,7 +311,7 @@ namespace RadialMenu_C
             // The context menu is attached through the Infragistics manager, which opens it on a
             // right click over the radial control.
             ContextMenuManager _manager = new ContextMenuManager();
-            ContextMenuService.SetManager(this.rMenu, _manager);
+            Infragistics.Controls.Menus.ContextMenuService.SetManager(this.rMenu, _manager);
 
             _manager.ContextMenu = cm;
             cm.Opacity = 0.9;
