@@ -18,7 +18,7 @@ namespace RadialMenu_C
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-
+            this.Close();
         }
 
 
