@@ -1,11 +1,14 @@
 // Stand-in for the Infragistics radial and context menus (Infragistics.Controls.Menus), which no
 // package registry serves. It is no renderer: the ring is a plain WPF menu whose groups open as
-// submenus, and the numeric gauge is a slider over its ticks.
+// submenus, with a centre button that opens and closes it, and the numeric gauge is a slider over
+// its ticks.
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
@@ -13,16 +16,65 @@ using System.Windows.Media;
 
 namespace Infragistics.Controls.Menus
 {
+    /// <summary>
+    /// Closed, only the centre button shows; open, the items show too. The centre button opens a
+    /// closed ring and closes an open one. The background covers the whole ring either way, so a
+    /// right click or a drop anywhere on it reaches the menu.
+    /// </summary>
     public class XamRadialMenu : Menu
     {
+        /// <summary>
+        /// Closing the ring closes its open sub-rings too.
+        /// </summary>
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(XamRadialMenu),
+            new PropertyMetadata(false, (d, e) => { if (!(bool)e.NewValue) { ((XamRadialMenu)d).CurrentOpenMenuItem = null; } }));
+
         private RadialMenuItem _currentOpenMenuItem;
+
+        /// <summary>
+        /// Whether the mouse press or release now passing the ring came to it unhandled.
+        /// </summary>
+        private bool _buttonArrivedUnhandled;
+
+        /// <summary>
+        /// MenuBase marks every left press and release that reaches the menu handled. The ring
+        /// leaves those that came to it unhandled to the program's own handlers.
+        /// </summary>
+        static XamRadialMenu()
+        {
+            MouseButtonEventHandler arrived = (sender, e) => ((XamRadialMenu)sender)._buttonArrivedUnhandled = !e.Handled;
+            MouseButtonEventHandler passOn = (sender, e) => e.Handled = e.Handled && !((XamRadialMenu)sender)._buttonArrivedUnhandled;
+            EventManager.RegisterClassHandler(typeof(XamRadialMenu), MouseDownEvent, arrived, true);
+            EventManager.RegisterClassHandler(typeof(XamRadialMenu), MouseUpEvent, arrived, true);
+            EventManager.RegisterClassHandler(typeof(XamRadialMenu), MouseLeftButtonDownEvent, passOn, true);
+            EventManager.RegisterClassHandler(typeof(XamRadialMenu), MouseLeftButtonUpEvent, passOn, true);
+        }
 
         public XamRadialMenu()
         {
             IsMainMenu = false;
+
+            FrameworkElementFactory items = new FrameworkElementFactory(typeof(ItemsPresenter));
+            items.SetValue(VerticalAlignmentProperty, VerticalAlignment.Top);
+            items.SetBinding(VisibilityProperty, new Binding("IsOpen") { RelativeSource = RelativeSource.TemplatedParent, Converter = new BooleanToVisibilityConverter() });
+
+            FrameworkElementFactory centre = new FrameworkElementFactory(typeof(Button));
+            centre.SetValue(WidthProperty, 40.0);
+            centre.SetValue(HeightProperty, 40.0);
+            centre.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) => IsOpen = !IsOpen));
+
+            FrameworkElementFactory ring = new FrameworkElementFactory(typeof(Grid));
+            ring.SetValue(Panel.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
+            ring.AppendChild(items);
+            ring.AppendChild(centre);
+            Template = new ControlTemplate(typeof(XamRadialMenu)) { VisualTree = ring };
         }
 
-        public bool IsOpen { get; set; }
+        public bool IsOpen
+        {
+            get { return (bool)GetValue(IsOpenProperty); }
+            set { SetValue(IsOpenProperty, value); }
+        }
 
         public int MinWedgeCount { get; set; }
 
@@ -50,6 +102,17 @@ namespace Infragistics.Controls.Menus
 
     public class RadialMenuItem : MenuItem
     {
+        /// <summary>
+        /// A press is left unhandled, so the handlers that the program adds for it run; a sub-ring
+        /// is opened by the program itself.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+        }
+
+        protected override void OnMouseRightButtonDown(MouseButtonEventArgs e)
+        {
+        }
     }
 
     public class RadialMenuNumericItem : RadialMenuItem
@@ -114,6 +177,16 @@ namespace Infragistics.Controls.Menus
 
     public class XamMenuItem : MenuItem
     {
+        /// <summary>
+        /// A press is left unhandled, so the handlers that the program adds for it run.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+        }
+
+        protected override void OnMouseRightButtonDown(MouseButtonEventArgs e)
+        {
+        }
     }
 
     public class XamMenuSeparator : Separator
