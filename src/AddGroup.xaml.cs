@@ -84,6 +84,11 @@ namespace RadialMenu_C
                 MessageBox.Show("The description value is mandatory.", "Validation warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 bOk = false;
             }
+            else if (_itemID != null && cmbParent.SelectedValue != null && cmbParent.SelectedValue.ToString() == _itemID)
+            {
+                MessageBox.Show("A group can't be its own parent.", "Validation warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                bOk = false;
+            }
            
             if (bOk)
             {

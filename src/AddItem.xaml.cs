@@ -152,9 +152,7 @@ namespace RadialMenu_C
                 if (_itemID == null | bRefresh)
                 {
                     ico = IconTools.GetIconForFile(txtURL.Text, ShellIconSize.SmallIcon);
-                    // The large icon comes from the file's extension, the small one from the file
-                    // itself.
-                    icolarge = IconTools.GetIconForExtension(txtURL.Text, ShellIconSize.LargeIcon);
+                    icolarge = IconTools.GetIconForFile(txtURL.Text, ShellIconSize.LargeIcon);
                 }
                 
             }
@@ -181,10 +179,12 @@ namespace RadialMenu_C
                         client.DownloadFile("http://www.google.com/s2/favicons?domain_url=" + txtURL.Text, "temp.png");
                         Bitmap bm = new Bitmap("temp.png");
                         IntPtr hIcon = bm.GetHicon();
-                        ico = System.Drawing.Icon.FromHandle(hIcon);
-                        // Both sizes share one handle made from the same downloaded image, so the
-                        // large icon is that same small image.
-                        icolarge = System.Drawing.Icon.FromHandle(hIcon);
+                        ico = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hIcon).Clone();
+                        // Both sizes are copies made from the same downloaded image, so the large
+                        // icon is that same small image. The copies own their handles, so the
+                        // bitmap's handle is released at once.
+                        icolarge = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hIcon).Clone();
+                        IconTools.DestroyIcon(hIcon);
                         client.Dispose();
                         bm.Dispose();
                     }

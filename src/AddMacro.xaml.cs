@@ -143,7 +143,7 @@ namespace RadialMenu_C
                 if (_itemID == null | bRefresh)
                 {
                     ico = IconTools.GetIconForFile(txtURL.Text, ShellIconSize.SmallIcon);
-                    ico32 = IconTools.GetIconForExtension(txtURL.Text, ShellIconSize.LargeIcon);
+                    ico32 = IconTools.GetIconForFile(txtURL.Text, ShellIconSize.LargeIcon);
                 }
 
             }
@@ -163,13 +163,15 @@ namespace RadialMenu_C
                     {
                         WebClient webClient = new WebClient();
                         // The favicon is written to temp.png in the working directory, overwriting
-                        // any earlier one. ico and ico32 share one handle, so both sizes show the
-                        // same image.
+                        // any earlier one. ico and ico32 are copies made from one image, so both
+                        // sizes show the same image. The copies own their handles, so the
+                        // bitmap's handle is released at once.
                         webClient.DownloadFile("http://www.google.com/s2/favicons?domain_url=" + txtURL.Text, "temp.png");
                         Bitmap bitMap = new Bitmap("temp.png");
                         IntPtr Hicon = bitMap.GetHicon();
-                        ico = System.Drawing.Icon.FromHandle(Hicon);
-                        ico32 = System.Drawing.Icon.FromHandle(Hicon);
+                        ico = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(Hicon).Clone();
+                        ico32 = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(Hicon).Clone();
+                        IconTools.DestroyIcon(Hicon);
                         webClient.Dispose();
                         bitMap.Dispose();
                     }

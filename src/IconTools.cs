@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Runtime.InteropServices;
 
 namespace RadialMenu_C
@@ -15,12 +14,11 @@ namespace RadialMenu_C
     }
 
     /// <summary>
-    /// The icons that the Windows shell shows for files, folders and file types.
+    /// The icons that the Windows shell shows for files and folders.
     /// </summary>
     static class IconTools
     {
         private const uint SHGFI_ICON = 0x100;
-        private const uint SHGFI_USEFILEATTRIBUTES = 0x10;
         private const uint FILE_ATTRIBUTE_NORMAL = 0x80;
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
@@ -39,7 +37,7 @@ namespace RadialMenu_C
         private static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags);
 
         [DllImport("user32.dll")]
-        private static extern bool DestroyIcon(IntPtr hIcon);
+        public static extern bool DestroyIcon(IntPtr hIcon);
 
         /// <summary>
         /// The shell's icon of this file or folder, or null when the shell gives none.
@@ -47,14 +45,6 @@ namespace RadialMenu_C
         public static Icon GetIconForFile(string path, ShellIconSize size)
         {
             return GetIcon(path, (uint)size);
-        }
-
-        /// <summary>
-        /// The shell's icon of the file's type, found by its extension alone, or null.
-        /// </summary>
-        public static Icon GetIconForExtension(string path, ShellIconSize size)
-        {
-            return GetIcon(Path.GetExtension(path), (uint)size | SHGFI_USEFILEATTRIBUTES);
         }
 
         private static Icon GetIcon(string path, uint flags)

@@ -439,7 +439,7 @@ namespace RadialMenu_C
                 SetThemeWasherIG(_settingTheme);
             };
 
-            if (_settingTheme == "royalbluetheme" || _settingTheme == "royaldarktheme" || _settingTheme == "royaldarkbluetheme" || _settingTheme == "royaldarkredtheme")
+            if (_settingTheme == "royaldarkbluetheme" || _settingTheme == "royaldarkredtheme")
             {
                 SetThemeWasherRoyalDark(_settingTheme);
             };

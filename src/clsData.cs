@@ -77,8 +77,14 @@ namespace RadialMenu_C
 
                         XmlSerializer serializer = new XmlSerializer(typeof(DataSet));
                         fs = new FileStream(strPath + "rmenu_data_bck.xml", FileMode.Open);
-                        this.ds = (DataSet)serializer.Deserialize(fs);
-                        fs.Close();
+                        try
+                        {
+                            this.ds = (DataSet)serializer.Deserialize(fs);
+                        }
+                        finally
+                        {
+                            fs.Close();
+                        }
                         this.dtM = ds.Tables[0]; ;
                         dtM.PrimaryKey = new DataColumn[] { dtM.Columns["id"] };
                         return dtM;
@@ -105,8 +111,14 @@ namespace RadialMenu_C
             FileStream fs = null;
             XmlSerializer serializer = new XmlSerializer(typeof(DataSet));
             fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Radial menu\\" + "rmenu_data.xml", FileMode.Open);
-            ds = (DataSet)serializer.Deserialize(fs);
-            fs.Close();
+            try
+            {
+                ds = (DataSet)serializer.Deserialize(fs);
+            }
+            finally
+            {
+                fs.Close();
+            }
 
             this.dtP = ds.Tables[0]; ;
             dtP.PrimaryKey = new DataColumn[] { dtP.Columns["id"] };
