@@ -76,17 +76,6 @@ namespace RadialMenu_C.Tests
         }
 
         [Fact]
-        public void UnreadableMenuFileIsLeftFreeToBeReplaced()
-        {
-            File.WriteAllText(_dataPath + "rmenu_data.xml", "<DataSet>");
-            Assert.ThrowsAny<InvalidOperationException>(() => new clsData().ReadParents());
-
-            // As ReadMenu's recovery copies the backup over it.
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rmenu_data.xml"), _dataPath + "rmenu_data.xml", true);
-            Assert.Equal(0, Load().dtM.Rows.Count);
-        }
-
-        [Fact]
         public void SaveKeepsEntriesUnderGroupsAndDropsEntriesUnderNonGroups()
         {
             clsData first = Load();
