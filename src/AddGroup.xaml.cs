@@ -153,7 +153,7 @@ namespace RadialMenu_C
 
         }
 
-        private void btnClose_Click(object snder, RoutedEventArgs e)
+        private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
         }

@@ -371,8 +371,8 @@ namespace RadialMenu_C
                 {
                     // The combo is bound to this same view, sorted by id, so the index Find
                     // returns is the combo's item index.
-                    int id = clsD.dtP.DefaultView.Find(dRow["parent_id"].ToString());
-                    cmbParent.SelectedIndex = id;
+                    int index = clsD.dtP.DefaultView.Find(dRow["parent_id"].ToString());
+                    cmbParent.SelectedIndex = index;
                 }
                 // A DBNull icon column is passed on as a null array.
                 byte[] result_small = null; 
@@ -415,8 +415,8 @@ namespace RadialMenu_C
                 DataRow drFound = Parentfound[0];
                 // Select searches all rows, but Find only sees the filtered view. The result is -1
                 // when the match is not a group.
-                int id = clsD.dtP.DefaultView.Find(drFound["id"].ToString());
-                cmbParent.SelectedIndex=id;
+                int index = clsD.dtP.DefaultView.Find(drFound["id"].ToString());
+                cmbParent.SelectedIndex=index;
 
             }
         }

@@ -955,25 +955,25 @@ namespace RadialMenu_C
         }
 
         /// <summary>
-        /// Adds one data row as a ring item, under parentrow when one is given. Rows with no url
+        /// Adds one data row as a ring item, under parentItem when one is given. Rows with no url
         /// recurse to add their children. An exception on a row shows a message and clears
         /// bItemSuccess instead of stopping the build.
         /// </summary>
-        private void AddItemToMenu(DataRow row, RadialMenuItem parentrow=null)
+        private void AddItemToMenu(DataRow row, RadialMenuItem parentItem=null)
         {
             try
             {
 
             
 
-            RadialMenuItem datarow = new RadialMenuItem()
+            RadialMenuItem item = new RadialMenuItem()
             {
                 Header = row["description"],
                 Name = "itm" + StringExtension.RemoveSpecialCharacters(row["description"].ToString())
             };
 
 
-            datarow.Uid = row["id"].ToString();
+            item.Uid = row["id"].ToString();
 
             if (row["url"] != DBNull.Value || row["macro"] != DBNull.Value)
             {
@@ -981,7 +981,7 @@ namespace RadialMenu_C
                 // The Tag encodes the item kind. A macro row gets "macro" followed by its macro
                 // text, other rows get their url, and groups keep a null Tag. The click handlers
                 // depend on this.
-                if (row["macro"] != DBNull.Value) { datarow.Tag = "macro" + row["macro"]; } else { datarow.Tag = row["url"]; };
+                if (row["macro"] != DBNull.Value) { item.Tag = "macro" + row["macro"]; } else { item.Tag = row["url"]; };
 
                 Image img = new Image();
                 byte[] imgsmall = null;
@@ -1050,27 +1050,27 @@ namespace RadialMenu_C
                 if (img.Source != null)
                 {
 
-                    datarow.Icon = img;
+                    item.Icon = img;
                 };
 
             }
             else
             {
-                datarow.Icon = GetImageFromDictionary("Group");
+                item.Icon = GetImageFromDictionary("Group");
 
             };
 
-            datarow.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.Item_LeftClick));
-            datarow.AddHandler(UIElement.MouseRightButtonDownEvent, new MouseButtonEventHandler(this.Item_RightClick));
+            item.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.Item_LeftClick));
+            item.AddHandler(UIElement.MouseRightButtonDownEvent, new MouseButtonEventHandler(this.Item_RightClick));
             //associate the handler with the element
 
-            if(parentrow==null)
+            if(parentItem==null)
             {
-                this.rMenu.Items.Add(datarow);
+                this.rMenu.Items.Add(item);
             }
             else
             {
-                parentrow.Items.Add(datarow);
+                parentItem.Items.Add(item);
 
             };
 
@@ -1088,7 +1088,7 @@ namespace RadialMenu_C
                 {
                     if ((crow.RowState != DataRowState.Deleted) && (crow["parent_id"].ToString() == row["id"].ToString()))
                     {
-                        AddItemToMenu(crow, datarow as RadialMenuItem);
+                        AddItemToMenu(crow, item as RadialMenuItem);
                     }
                 }
 

@@ -66,31 +66,31 @@ namespace RadialMenu_C
         optSmall.IsChecked = false;
         _iconsize = "large";
       }
-      DataTable CustomersTable = new DataTable("myTable"); 
-      CustomersTable.Columns.Add("description"); 
-      CustomersTable.Columns.Add("value"); 
+      DataTable themeTable = new DataTable("myTable"); 
+      themeTable.Columns.Add("description"); 
+      themeTable.Columns.Add("value"); 
        
       DataSet ds = new DataSet("myDataset"); 
-      ds.Tables.Add(CustomersTable);      
-      CustomersTable.Rows.Add("Default theme", "igtheme");
-      CustomersTable.Rows.Add("Metro dark theme", "metrodarktheme");
-      CustomersTable.Rows.Add("Metro theme", "metrotheme");
-      CustomersTable.Rows.Add("Office 2010 blue theme", "office2010bluetheme");
-      CustomersTable.Rows.Add("Office 2013 standard theme", "office2013theme");
-      CustomersTable.Rows.Add("Office 2013 red theme", "office2013red");
-      CustomersTable.Rows.Add("Royal dark blue theme", "royaldarkbluetheme");
-      CustomersTable.Rows.Add("Royal dark red theme", "royaldarkredtheme");
-      CustomersTable.Rows.Add("Royal dark theme", "royaldarktheme");
-      CustomersTable.Rows.Add("Royal light theme", "royallighttheme");
-      CustomersTable.Rows.Add("Office 2010 green theme", "office2010green");
-      CustomersTable.Rows.Add("Office 2010 grey theme", "office2010grey");
-      CustomersTable.Rows.Add("Red & Brown theme", "ig_redbrown");
-      CustomersTable.Rows.Add("Purple theme", "ig_purple");
-      CustomersTable.Rows.Add("Clear Red theme", "ig_red");
-      CustomersTable.Rows.Add("Autumn theme", "ig_autumn");
-      CustomersTable.Rows.Add("Clear Blue theme", "ig_blue");
+      ds.Tables.Add(themeTable);      
+      themeTable.Rows.Add("Default theme", "igtheme");
+      themeTable.Rows.Add("Metro dark theme", "metrodarktheme");
+      themeTable.Rows.Add("Metro theme", "metrotheme");
+      themeTable.Rows.Add("Office 2010 blue theme", "office2010bluetheme");
+      themeTable.Rows.Add("Office 2013 standard theme", "office2013theme");
+      themeTable.Rows.Add("Office 2013 red theme", "office2013red");
+      themeTable.Rows.Add("Royal dark blue theme", "royaldarkbluetheme");
+      themeTable.Rows.Add("Royal dark red theme", "royaldarkredtheme");
+      themeTable.Rows.Add("Royal dark theme", "royaldarktheme");
+      themeTable.Rows.Add("Royal light theme", "royallighttheme");
+      themeTable.Rows.Add("Office 2010 green theme", "office2010green");
+      themeTable.Rows.Add("Office 2010 grey theme", "office2010grey");
+      themeTable.Rows.Add("Red & Brown theme", "ig_redbrown");
+      themeTable.Rows.Add("Purple theme", "ig_purple");
+      themeTable.Rows.Add("Clear Red theme", "ig_red");
+      themeTable.Rows.Add("Autumn theme", "ig_autumn");
+      themeTable.Rows.Add("Clear Blue theme", "ig_blue");
       // The key on "value" rejects a duplicate theme value when the key is set.
-      CustomersTable.PrimaryKey = new DataColumn[] { CustomersTable.Columns["value"] }; 
+      themeTable.PrimaryKey = new DataColumn[] { themeTable.Columns["value"] }; 
       cmbTheme.ItemsSource = ds.Tables[0].DefaultView; 
       // DataView.Find searches the current sort column, so the view is sorted by value for the
       // lookup. It is sorted by description afterwards so the combo lists themes alphabetically.

@@ -13,7 +13,7 @@ namespace RadialMenu_C
     {
         bool bLink = true;
         string _iconsize = "";
-        string _hexkey = "";
+        string _hotkeycode = "";
         string _hotkeychar = "";
         ResourceDictionary _Icon16Dictionary = new ResourceDictionary();
 
@@ -179,12 +179,12 @@ namespace RadialMenu_C
             {
                 RadialMenu_C.Properties.Settings.Default.GlobalHotKeyOne = cmbHotkey.SelectedValue.ToString();
             }
-            // _hexkey is only filled when a key is released in the hotkey box during this session.
+            // _hotkeycode is only filled when a key is released in the hotkey box during this session.
             // Otherwise the stored GlobalHotKeyTwo is kept. It holds the virtual-key code as a
             // decimal string, for example "65".
-            if (_hexkey.ToString() != "")
+            if (_hotkeycode.ToString() != "")
             {
-                RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwo = _hexkey.ToString();
+                RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwo = _hotkeycode.ToString();
             }
             RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwoChar = txtHotkey.Text.ToString();
 
@@ -299,7 +299,7 @@ namespace RadialMenu_C
         private void txtHotkey_Keyup(object sender, System.Windows.Input.KeyEventArgs e)
         {
             int virtualKey = KeyInterop.VirtualKeyFromKey(e.Key);
-            _hexkey = virtualKey.ToString();
+            _hotkeycode = virtualKey.ToString();
             _hotkeychar = e.Key.ToString();
             // If typing has already put a character in the box, that character is kept. Keys that
             // produce no text, such as F5, get their Key name instead.
