@@ -1088,7 +1088,7 @@ namespace RadialMenu_C
                 {
                     if ((crow.RowState != DataRowState.Deleted) && (crow["parent_id"].ToString() == row["id"].ToString()))
                     {
-                        AddItemToMenu(crow, item as RadialMenuItem);
+                        AddItemToMenu(crow, item);
                     }
                 }
 
@@ -1115,7 +1115,7 @@ namespace RadialMenu_C
 
             if (itm.Tag != null)
             {
-                DataRow drow = clsD.dtM.Rows.Find(itm.Uid.ToString());
+                DataRow drow = clsD.dtM.Rows.Find(itm.Uid);
                 if(drow!=null)
                 {
                     if(itm.Tag.ToString().StartsWith("macro"))
@@ -1178,14 +1178,14 @@ namespace RadialMenu_C
                 {
                     AddMacro controlDialog = new AddMacro();
                     controlDialog.Description = itm.Header.ToString();
-                    controlDialog.itemID = itm.Uid.ToString();
+                    controlDialog.itemID = itm.Uid;
                     controlDialog.ShowDialog();
                 }
                 else
                 {
                     AddItem controlDialog = new AddItem();
                     controlDialog.Description = itm.Header.ToString();
-                    controlDialog.itemID = itm.Uid.ToString();
+                    controlDialog.itemID = itm.Uid;
                     controlDialog.ShowDialog();
                 }
 
@@ -1194,7 +1194,7 @@ namespace RadialMenu_C
             {
                 AddGroup controlDialog = new AddGroup();
                 controlDialog.Description = itm.Header.ToString();
-                controlDialog.itemID = itm.Uid.ToString();
+                controlDialog.itemID = itm.Uid;
                 controlDialog.ShowDialog();
 
 
@@ -1371,7 +1371,7 @@ namespace RadialMenu_C
                 {
                     controlDialog.txtDescription.Text = Path.GetFileNameWithoutExtension(filePaths[0]);
                     string line;
-                    StreamReader file = new StreamReader(filePaths[0].ToString());
+                    StreamReader file = new StreamReader(filePaths[0]);
                     while ((line = file.ReadLine()) != null)
                     {
                         if (line.ToLower().StartsWith("url")) { controlDialog.txtURL.Text = line.Substring(line.IndexOf('=') + 1); }

@@ -58,7 +58,7 @@ namespace RadialMenu_C
 
             slHeight.Value = RadialMenu_C.Properties.Settings.Default.Height;
             slWidth.Value = RadialMenu_C.Properties.Settings.Default.Width;
-            slItemCount.Value = (double)RadialMenu_C.Properties.Settings.Default.ItemCount;
+            slItemCount.Value = RadialMenu_C.Properties.Settings.Default.ItemCount;
 
             // A stored value other than "auto", "small" or "large" leaves all options unchecked
             // and _iconsize empty.
@@ -182,11 +182,11 @@ namespace RadialMenu_C
             // _hotkeycode is only filled when a key is released in the hotkey box during this session.
             // Otherwise the stored GlobalHotKeyTwo is kept. It holds the virtual-key code as a
             // decimal string, for example "65".
-            if (_hotkeycode.ToString() != "")
+            if (_hotkeycode != "")
             {
-                RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwo = _hotkeycode.ToString();
+                RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwo = _hotkeycode;
             }
-            RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwoChar = txtHotkey.Text.ToString();
+            RadialMenu_C.Properties.Settings.Default.GlobalHotKeyTwoChar = txtHotkey.Text;
 
             RadialMenu_C.Properties.Settings.Default.SnapToCursor = chkSnap.IsChecked.Value;
 
@@ -305,7 +305,7 @@ namespace RadialMenu_C
             // produce no text, such as F5, get their Key name instead.
             if (txtHotkey.Text == "")
             {
-                txtHotkey.Text = _hotkeychar.ToString();
+                txtHotkey.Text = _hotkeychar;
             }
         }
     }

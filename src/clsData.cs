@@ -150,7 +150,7 @@ namespace RadialMenu_C
             foreach (System.Data.DataRow dr in dtM.Rows)
             {
                 string strParentId = dr["parent_id"].ToString();
-                if (strParentId.ToString() != "")
+                if (strParentId != "")
                 {
                     // dtP is as read by ReadParents, so a parent only counts if it was a group at
                     // that time. Entries under any other parent are deleted.
